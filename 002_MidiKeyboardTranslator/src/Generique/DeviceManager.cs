@@ -5,7 +5,6 @@ using System.Text;
 using MidiKeyboardTranslator.Configuration;
 using System.Xml;
 using Lantelix.DataManager.XML;
-using MidiKeyboardTranslator.Log;
 using System.Windows;
 using MidiKeyboardTranslator.Midi;
 

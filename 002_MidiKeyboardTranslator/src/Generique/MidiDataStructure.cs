@@ -49,6 +49,14 @@ namespace MidiKeyboardTranslator.Generique
         }
 
         /// <summary>
+        /// Inverse de getMessage: lit un message MIDI compacté (canal et type dans l'octet de poids faible)
+        /// </summary>
+        public void setMessage(int message)
+        {
+            setMessage((byte)(message & 0x0F), (EMidiType)((message >> 4) & 0x0F), (byte)((message >> 8) & 0xFF), (byte)((message >> 16) & 0xFF));
+        }
+
+        /// <summary>
         /// Compare les paramètres entre eux s'il sont tous differents de NULL.
         /// </summary>
         public bool Match(MidiData Data)

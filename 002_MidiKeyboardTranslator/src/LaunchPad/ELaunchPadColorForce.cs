@@ -1,4 +1,3 @@
-using MidiKeyboardTranslator.Log;
 using MidiKeyboardTranslator.Configuration;
 
 namespace MidiKeyboardTranslator.LaunchPad

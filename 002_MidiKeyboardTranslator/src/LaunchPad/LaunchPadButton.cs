@@ -3,7 +3,6 @@ using System.Xml;
 using Lantelix.DataManager.XML;
 using MidiKeyboardTranslator.Configuration;
 using MidiKeyboardTranslator.Generique;
-using MidiKeyboardTranslator.Log;
 using MidiKeyboardTranslator.Midi;
 
 namespace MidiKeyboardTranslator.LaunchPad

@@ -96,7 +96,7 @@ namespace MidiKeyboardTranslator.LaunchPad
         /// </summary>
         private byte getValue(LaunchPadColor color)
         {
-            return (byte)(16 * color.Green + color.Red);
+            return (byte)(16 * (int)color.Green + (int)color.Red);
         }
     }
 }

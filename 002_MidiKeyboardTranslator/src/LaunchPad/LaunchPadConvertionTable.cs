@@ -27,7 +27,7 @@ namespace MidiKeyboardTranslator.LaunchPad
                     {
                         x = x,
                         y = 0,
-                        data = new MidiData(0, EMidiType.ControllerChange, (byte)(104 + x), null)
+                        data = new MidiData(0, EMidiType.Control_Change, (byte)(104 + x), null)
                     }
                 );
 
@@ -40,7 +40,7 @@ namespace MidiKeyboardTranslator.LaunchPad
                         {
                             x = x,
                             y = y,
-                            data = new MidiData(0, EMidiType.NoteOn, (byte)(16 * (y - 1) + x), null)
+                            data = new MidiData(0, EMidiType.Note_On, (byte)(16 * (y - 1) + x), null)
                         }
                     );
         }

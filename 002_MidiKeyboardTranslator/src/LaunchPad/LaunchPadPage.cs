@@ -1,4 +1,3 @@
-using MidiKeyboardTranslator.Log;
 using MidiKeyboardTranslator.Configuration;
 using MidiKeyboardTranslator.Generique;
 using MidiKeyboardTranslator.Midi;
