@@ -33,6 +33,7 @@ namespace MidiKeyboardTranslator
         {
             InitializeComponent();
             InitializeInterface();
+            InitializeComboBoxes();
             LoadMidiData();
             dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
@@ -85,6 +86,54 @@ namespace MidiKeyboardTranslator
             // With no configuration loaded yet, this disables every pad until a device and page
             // exist.
             UpdateInterface();
+        }
+
+        /// <summary>
+        /// Fills the editor's combo boxes with items tagged as Load_Button_Infos selects them and the
+        /// SelectionChanged handlers parse them.
+        /// </summary>
+        private void InitializeComboBoxes()
+        {
+            List<string> colors = new List<string>();
+            foreach (ELaunchPadColorForce red in Enum.GetValues(typeof(ELaunchPadColorForce)))
+                foreach (ELaunchPadColorForce green in Enum.GetValues(typeof(ELaunchPadColorForce)))
+                {
+                    string name = new LaunchPadColor(red, green).getName();
+                    // The "Red:Green" fallback name cannot be read back by LoadConfig.
+                    if (!name.Contains(":"))
+                        colors.Add(name);
+                }
+            List<string> types = new List<string> { "null" }, channels = new List<string> { "null" }, keys = new List<string> { "null" };
+            for (int i = 0; i < 128; i++)
+            {
+                if (i < 16)
+                {
+                    types.Add(((EMidiType)i).ToString());
+                    channels.Add(i.ToString());
+                }
+                keys.Add(i.ToString());
+            }
+            AddComboBoxItems(this.cboFonction, Enum.GetNames(typeof(ESpecialFunction)));
+            AddComboBoxItems(this.cboMode, Enum.GetNames(typeof(EButtonPressMode)));
+            foreach (ComboBox cbo in new ComboBox[] { this.cboOnColor, this.cboOnColorFlash, this.cboOffColor, this.cboOffColorFlash })
+                AddComboBoxItems(cbo, colors);
+            AddComboBoxItems(this.cboSrcType, types);
+            AddComboBoxItems(this.cboDestType, types);
+            AddComboBoxItems(this.cboSrcChannel, channels);
+            AddComboBoxItems(this.cboDestChan, channels);
+            AddComboBoxItems(this.cboSrcKey, keys);
+            AddComboBoxItems(this.cboDestKey, keys);
+        }
+
+        void AddComboBoxItems(ComboBox cbo, IEnumerable<string> tags)
+        {
+            foreach (string tag in tags)
+            {
+                ComboBoxItem item = new ComboBoxItem();
+                item.Content = tag;
+                item.Tag = tag;
+                cbo.Items.Add(item);
+            }
         }
 
         private void chklaunchpadbutton_Checked(object sender, RoutedEventArgs e)
