@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MidiKeyboardTranslator;
-using MidiKeyboardTranslator.Configuration;
 using MidiKeyboardTranslator.Generique;
 using MidiKeyboardTranslator.LaunchPad;
 using Xunit;

@@ -15,6 +15,14 @@ namespace Tests
     /// </summary>
     public class ProgramRules
     {
+        /// <summary>
+        /// MidiManager reads the ports once, on first use, so the port folder is made before any test here.
+        /// </summary>
+        public ProgramRules()
+        {
+            Assert.NotNull(MidiPorts.Dir);
+        }
+
         [Fact]
         public void MidiDataPacksMatchesAndTranslates()
         {
@@ -83,7 +91,6 @@ namespace Tests
         [Fact]
         public void PortsAreFoundByWildcardIgnoringCase()
         {
-            Assert.NotNull(MidiPorts.Dir);
             Assert.Equal("^a.*\\.x.$", Config.WildcardToRegex("a*.x?"));
             Assert.Equal("LaunchPad", MidiManager.getByName(EMidiInterfaceType.Input, "launch*").Name);
             Assert.Equal("Translated", MidiManager.getByName(EMidiInterfaceType.Output, "?RANSLATED").Name);

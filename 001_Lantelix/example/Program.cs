@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using Lantelix.DataManager;
 using Lantelix.DataManager.CommandLine;
 using Lantelix.DataManager.XML;
@@ -56,10 +57,11 @@ namespace Lantelix.Example
             File.Delete(settings);
             XmlLoader xml = new XmlLoader();
             xml.Load(settings, "config");
-            xml.GetNode("database", true).AppendChild(xml.GetNewElement("host", "localhost"));
-            xml.GetNode("database", true).AppendChild(xml.GetNewElement("port", "5432"));
-            xml.GetNode("paths", true).AppendChild(xml.GetNewElement("p", "in"));
-            xml.GetNode("paths", true).AppendChild(xml.GetNewElement("p", "out"));
+            XmlNode database = xml.GetNode("database", true), paths = xml.GetNode("paths", true);
+            database.AppendChild(xml.GetNewElement("host", "localhost"));
+            database.AppendChild(xml.GetNewElement("port", "5432"));
+            paths.AppendChild(xml.GetNewElement("p", "in"));
+            paths.AppendChild(xml.GetNewElement("p", "out"));
             Console.WriteLine("XmlLoader: " + xml.XmlPath + " host=" + xml.GetValue("database", "host") +
                 " port=" + xml.GetValue("database", "port", 0) + " debug=" + xml.GetValue("database", "debug", false) +
                 " sep=" + xml.GetValue("database", "sep", ';') + " paths=" + string.Join(",", xml.GetValues("paths", "p")));
