@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -143,6 +144,38 @@ namespace Tests
         }
 
         [Fact]
+        public void TempFileClearKeepsTheFolderOfAnotherRunningCopy()
+        {
+            // A second process under this one's name, as a second copy of the program would be.
+            string copy = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), Process.GetCurrentProcess().ProcessName);
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy("/bin/sleep", copy);
+            string others = Path.Combine(TempFile.getTempDir("other"), "file");
+            File.WriteAllText(others, "x");
+            using (Process other = Process.Start(copy, "30"))
+            {
+                TempFile.Clear();
+                other.Kill();
+            }
+            Assert.True(File.Exists(others));
+        }
+
+        [Fact]
+        public void TempFileOwnersAreFinalizedWhileOthersAddFiles()
+        {
+            object owner = new object();
+            for (int round = 0; round < 20; round++)
+            {
+                for (int i = 0; i < 2000; i++)
+                    new TempFileOwner(new object()).addTempFile("x" + i);
+                GC.Collect();
+                for (int i = 0; i < 2000; i++)
+                    TempFile.addTempFile(owner, "y" + i);
+            }
+            TempFile.Clear(owner);
+        }
+
+        [Fact]
         public void SortedListKeepsSeveralValuesPerKeyInKeyOrder()
         {
             NonUniqueSortedList<int, string> list = new NonUniqueSortedList<int, string>();
@@ -228,7 +261,7 @@ namespace Tests
             Assert.Equal("fr", french.Culture);
             Assert.Equal(new[] { "Paramètres", "Enregistrer", "Enregistre les paramètres" }, Translated(french));
             Assert.Equal("Enregistrer", french.GetString("main", "BTNSAVE", "text"));
-            Assert.Null(french.GetString("Messages", "Saved"));
+            Assert.Equal("Saved", french.GetString("Messages", "Saved"));
 
             Translation german = English_French("de-DE");
             Assert.Equal(new[] { "Settings", "Save", "Save the settings" }, Translated(german));
@@ -261,7 +294,7 @@ namespace Tests
                 form.Controls.Add(new TabControl { TabPages = { first } });
                 form.Controls.Add(new Label { Name = "lblTitle" });
                 Assert.Throws<FormatException>(() => language.TranslateForm(form));
-                Assert.Equal(new[] { "Any button", "Name", "Open", "First" }, new[] { save.Text, name.Text, open.Text, first.Text });
+                Assert.Equal(new[] { "Save", "Name", "Open", "First" }, new[] { save.Text, name.Text, open.Text, first.Text });
                 Assert.Equal(120, save.Width);
             }
         }

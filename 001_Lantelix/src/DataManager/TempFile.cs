@@ -212,24 +212,28 @@ namespace Lantelix.DataManager
         /// </summary>
         private static Pair<object, List<string>> getList(object Owner, bool autocreate)
         {
-            foreach (Pair<object, List<string>> pair in list)
+            // The list is shared with TempFileOwner finalizers, which run on another thread.
+            lock (list)
             {
-                if (pair.E1 == Owner)
+                foreach (Pair<object, List<string>> pair in list)
                 {
-                    return pair;
+                    if (pair.E1 == Owner)
+                    {
+                        return pair;
+                    }
                 }
-            }
 
-            if (!autocreate)
-            {
-                return null;
-            }
+                if (!autocreate)
+                {
+                    return null;
+                }
 
-            // Reached only with autocreate; Clear and Delete pass false, so they never add empty
-            // entries.
-            Pair<object, List<string>> retour = new Pair<object, List<string>>(Owner, new List<string>());
-            list.Add(retour);
-            return retour;
+                // Reached only with autocreate; Clear and Delete pass false, so they never add empty
+                // entries.
+                Pair<object, List<string>> retour = new Pair<object, List<string>>(Owner, new List<string>());
+                list.Add(retour);
+                return retour;
+            }
         }
 
         /// <summary>
@@ -259,8 +263,8 @@ namespace Lantelix.DataManager
                     {
                         fi.Delete();
                         // A path is dropped only once its file is confirmed gone; a file still
-                        // present after Delete sets ok, which keeps the owner's entry. Deletion
-                        // errors are ignored and do not set ok.
+                        // present after Delete, or one that could not be deleted, sets ok, which
+                        // keeps the owner's entry.
                         if (!(new FileInfo(s)).Exists)
                         {
                             pair.E2.Remove(s);
@@ -272,6 +276,7 @@ namespace Lantelix.DataManager
                     }
                     catch (Exception)
                     {
+                        ok = true;
                     }
                 }
             }
@@ -280,7 +285,10 @@ namespace Lantelix.DataManager
             {
                 // Unless some file survived, the whole owner entry is dropped, including paths
                 // whose files never existed.
-                list.Remove(pair);
+                lock (list)
+                {
+                    list.Remove(pair);
+                }
             }
         }
 
@@ -290,9 +298,19 @@ namespace Lantelix.DataManager
         public static void Clear()
         {
             // Backwards because Clear(owner) may remove the current entry from the list.
-            for (int i = (list.Count - 1); i >= 0; i--)
+            lock (list)
             {
-                Clear(list[i].E1);
+                for (int i = (list.Count - 1); i >= 0; i--)
+                {
+                    Clear(list[i].E1);
+                }
+            }
+
+            // As in the static constructor, the shared base folder is kept while another process
+            // with this name runs.
+            if (PrevInstance())
+            {
+                return;
             }
 
             try
@@ -357,10 +375,13 @@ namespace Lantelix.DataManager
         /// </summary>
         public static bool Delete(string Filename)
         {
-            for (int i = 0; i < list.Count; i++)
+            lock (list)
             {
-                if (Delete(list[i].E1, Filename))
-                { return true; }
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (Delete(list[i].E1, Filename))
+                    { return true; }
+                }
             }
 
             return false;

@@ -33,9 +33,9 @@ namespace Lantelix.DataManager
             {
                 foreach (T item in this)
                 {
-                    // Linear search by Value.Equals; a value that no child holds throws
-                    // ArgumentOutOfRangeException instead of returning null.
-                    if (item.Value.Equals(index)) { return item; }
+                    // Linear search by Equals, which also matches null values; a value that no
+                    // child holds throws ArgumentOutOfRangeException instead of returning null.
+                    if (Equals(item.Value, index)) { return item; }
                 }
                 throw new ArgumentOutOfRangeException("Index inexistant");
             }
@@ -45,7 +45,7 @@ namespace Lantelix.DataManager
         {
             foreach (T item in this)
             {
-                if (item.Value.Equals(content)) { return true; }
+                if (Equals(item.Value, content)) { return true; }
             }
             return false;
         }

@@ -11,6 +11,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Reflection;
+using System.Globalization;
 #endregion
 
 namespace Lantelix.Translation
@@ -192,12 +193,12 @@ namespace Lantelix.Translation
         /// </summary>
         private string[] ParamList(object o, string paramname)
         {
-            // Two prefixes are tried in order: the element's path, then its lower-cased type name
-            // such as "button.", so a key like "button.text" reaches every Button. The type prefix
-            // is applied second, so its value is the one that stays when both keys exist.
+            // Two prefixes are tried in order: the element's lower-cased type name such as
+            // "button.", so a key like "button.text" reaches every Button, then the element's path.
+            // The path is applied second, so its value is the one that stays when both keys exist.
             string[] list = new string[2];
-            list[0] = paramname.ToLower();
-            list[1] = (o.GetType().Name + ".").ToLower();
+            list[0] = (o.GetType().Name + ".").ToLower();
+            list[1] = paramname.ToLower();
             return list;
         }
 
@@ -248,9 +249,9 @@ namespace Lantelix.Translation
                     {
                         if (lst_translate.ContainsKey(paramname))
                         {
-                            // int.Parse and float.Parse use the current culture and throw
-                            // FormatException on text that does not parse; nothing here catches
-                            // it, so the walk stops at that element.
+                            // int.Parse and float.Parse throw FormatException on text that does
+                            // not parse; nothing here catches it, so the walk stops at that
+                            // element. Decimals are read with a dot, whatever the machine's culture.
                             p.SetValue(o,
                                 int.Parse(lst_translate[paramname]), null);
                         }
@@ -260,7 +261,7 @@ namespace Lantelix.Translation
                         if (lst_translate.ContainsKey(paramname))
                         {
                             p.SetValue(o,
-                                float.Parse(lst_translate[paramname]), null);
+                                float.Parse(lst_translate[paramname], CultureInfo.InvariantCulture), null);
                         }
                     }
                 }

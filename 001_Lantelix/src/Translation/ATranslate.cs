@@ -3,7 +3,8 @@
  * translation to it. The constructor resolves two user cultures, a full one such as "fr-ca" and a
  * language-only one such as "fr", and then calls InitTranslator. Add registers translators under
  * their lower-cased Culture. GetString and TranslateForm each try the full culture, then the
- * language, then the default culture, and both swallow any exception.
+ * language, then the default culture, and both swallow any exception; GetString goes on to the
+ * next culture when a translator lacks the key.
  */
 #region Using Directives
 using System.Globalization;
@@ -56,9 +57,8 @@ namespace Lantelix.Translation
 
         private void Init(string defaut_culture, string user_culture)
         {
-            // Stored as given, while Add lower-cases its keys, so a default culture passed with
-            // capitals such as "EN" matches no translator.
-            this.defaut_culture = defaut_culture;
+            // Lower-cased like the keys that Add registers, so "EN" finds the "en" translator.
+            this.defaut_culture = defaut_culture.ToLower();
 
             string gen_user_culture;
             if (user_culture != null)
@@ -118,19 +118,18 @@ namespace Lantelix.Translation
             try
             {
                 string text = null;
-                // Only the first culture that has a translator is used: a key missing from that
-                // translator returns null without trying the next culture. When no culture matches
-                // and the default has no translator either, the KeyNotFoundException is caught and
-                // null is returned.
+                // A key missing from one culture's translator is looked up in the next one. When it
+                // is found nowhere and the default has no translator, the KeyNotFoundException is
+                // caught and null is returned.
                 if (user_culture_local != null && lst_language.ContainsKey(user_culture_local))
                 {
                     text = lst_language[user_culture_local].GetString(ParamName);
                 }
-                else if (user_culture != null && lst_language.ContainsKey(user_culture))
+                if (text == null && user_culture != null && lst_language.ContainsKey(user_culture))
                 {
                     text = lst_language[user_culture].GetString(ParamName);
                 }
-                else
+                if (text == null)
                 {
                     text = lst_language[defaut_culture].GetString(ParamName);
                 }
