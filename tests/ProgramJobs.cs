@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Lantelix.DataManager.XML;
 using MidiKeyboardTranslator;
 using MidiKeyboardTranslator.Generique;
 using MidiKeyboardTranslator.LaunchPad;
@@ -62,6 +63,13 @@ namespace Tests
 
             Assert.Equal(new[] { "B0 00 00", "B0 00 28", "B0 68 3C", "90 08 3F", "B0 68 3C", "B0 69 0C",
                 "B0 6E 0D", "B0 6F 1D", "90 08 3F", "90 18 0C", "90 00 0D", "90 01 1C" }, loaded);
+
+            // Loading again on the same device replaces its global page.
+            LaunchPadPage global = device.GlobalPage;
+            XmlLoader xml = new XmlLoader(MidiPorts.Config);
+            device.LoadConfig(new XmlLoader(xml, xml.GetNode("device")));
+            Assert.NotSame(global, device.GlobalPage);
+            Assert.Equal(6, device.GlobalPage.ButtonList.Count);
         }
 
         [Fact]
@@ -125,6 +133,13 @@ namespace Tests
             Assert.Equal(File.ReadAllText(first), File.ReadAllText(second));
             Assert.Equal(new[] { 2, 1 }, Device.PageList.Select(p => p.ButtonList.Count));
             Assert.Equal("green", Device.PageList[0].ButtonList[1].ColorOn.Color.getName());
+
+            // A button given without colours is dark, and saved so.
+            File.WriteAllText(first, File.ReadAllText(MidiPorts.Config).Replace("<on color=\"red\" /><off color=\"red_low\" />", ""));
+            DeviceManager.ReloadConfig(first);
+            DeviceManager.SaveConfig(second);
+            DeviceManager.ReloadConfig(second);
+            Assert.Equal("off", Device.PageList[0].ButtonList[0].ColorOn.Color.getName());
         }
 
         [Fact]

@@ -11,6 +11,14 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
+    /// A page of another kind than the LaunchPad's.
+    /// </summary>
+    public class PlainPage : GenericPage<LaunchPadButton>
+    {
+        public PlainPage() : base(null) { }
+    }
+
+    /// <summary>
     /// The rules the program's jobs rest on.
     /// </summary>
     public class ProgramRules
@@ -50,7 +58,6 @@ namespace Tests
                 foreach (ELaunchPadColorForce green in Enum.GetValues(typeof(ELaunchPadColorForce)))
                 {
                     string name = new LaunchPadColor(red, green).getName();
-                    if (name.Contains(":")) continue;
                     LaunchPadColor loaded = new LaunchPadColor();
                     Assert.True(loaded.LoadConfig(name), name);
                     Assert.Equal(red, loaded.Red);
@@ -62,7 +69,7 @@ namespace Tests
             Assert.Equal("red", color.getName());
             Assert.True(color.LoadConfig("low;FULL"));
             Assert.Equal("yellow", color.getName());
-            Assert.Equal("Medium:Low", new LaunchPadColor(ELaunchPadColorForce.Medium, ELaunchPadColorForce.Low).getName());
+            Assert.Equal("Medium;Low", new LaunchPadColor(ELaunchPadColorForce.Medium, ELaunchPadColorForce.Low).getName());
         }
 
         [Fact]
@@ -70,7 +77,7 @@ namespace Tests
         {
             Assert.False(new LaunchPadColor().LoadConfig("pink"));
             Assert.False(new LaunchPadColor().LoadConfig("low;low;low"));
-            Assert.Throws<ArgumentException>(() => new LaunchPadColor().LoadConfig("bright;low"));
+            Assert.False(new LaunchPadColor().LoadConfig("bright;low"));
         }
 
         [Fact]
@@ -95,6 +102,28 @@ namespace Tests
             Assert.Equal("LaunchPad", MidiManager.getByName(EMidiInterfaceType.Input, "launch*").Name);
             Assert.Equal("Translated", MidiManager.getByName(EMidiInterfaceType.Output, "?RANSLATED").Name);
             Assert.Null(MidiManager.getByName(EMidiInterfaceType.Input, "Launch"));
+            XmlDocument xdoc = new XmlDocument();
+            Assert.Equal(EInterfaceType.Midi, InterfaceType.getInterfaceType(xdoc.CreateElement("Midi")));
+            Assert.Equal(EInterfaceType.Keyboard, InterfaceType.getInterfaceType(xdoc.CreateElement("keyboard")));
+        }
+
+        [Fact]
+        public void APortThatFailsToOpenIsTriedAgain()
+        {
+            MidiInterface missing = new MidiInterface(EMidiInterfaceType.Output, 9, "Missing");
+            MidiData note = new MidiData(0, EMidiType.Note_On, 1, 127);
+            Assert.Throws<ArgumentOutOfRangeException>(() => missing.Send(note));
+            Assert.False(missing.IsRegistered);
+            missing.UnRegisterDevice();
+            Assert.Throws<ArgumentOutOfRangeException>(() => missing.Send(note));
+        }
+
+        [Fact]
+        public void MessagesSkipAGlobalPageOfAnotherKind()
+        {
+            MidiInterface source = MidiManager.getByName(EMidiInterfaceType.Input, "LaunchPad");
+            GenericMidiDevice<PlainPage> device = new GenericMidiDevice<PlainPage> { MidiSourceIn = source, GlobalPage = new PlainPage() };
+            device.ReceivedMidi(source, new MidiData(0, EMidiType.Note_On, 0, 127));
         }
 
         [Fact]

@@ -63,9 +63,8 @@ namespace MidiKeyboardTranslator
         public override void LoadConfig(XmlLoader xml)
         {
             base.LoadConfig(xml);
-            // global_page is not cleared here, so a second load reports the new global page as a
-            // duplicate.
             page_list.Clear();  // Reset de la liste
+            global_page = null;
 
             /* Récupère les pages de l'xml */
             XmlNodeList xml_pages = xml.GetNodes("page");
@@ -323,7 +322,7 @@ namespace MidiKeyboardTranslator.Generique
                 TranslateFromTranslated(Data);
             else return;
 
-            if(GlobalPage != null)
+            if(GlobalPage is LaunchPadPage)
                 (GlobalPage as LaunchPadPage).ReceivedMidi(Interface, Data, Interface == midi_source_in);
 
             foreach (PageType page in PageList)

@@ -97,12 +97,7 @@ namespace MidiKeyboardTranslator
             List<string> colors = new List<string>();
             foreach (ELaunchPadColorForce red in Enum.GetValues(typeof(ELaunchPadColorForce)))
                 foreach (ELaunchPadColorForce green in Enum.GetValues(typeof(ELaunchPadColorForce)))
-                {
-                    string name = new LaunchPadColor(red, green).getName();
-                    // The "Red:Green" fallback name cannot be read back by LoadConfig.
-                    if (!name.Contains(":"))
-                        colors.Add(name);
-                }
+                    colors.Add(new LaunchPadColor(red, green).getName());
             List<string> types = new List<string> { "null" }, channels = new List<string> { "null" }, keys = new List<string> { "null" };
             for (int i = 0; i < 128; i++)
             {
@@ -366,6 +361,9 @@ namespace MidiKeyboardTranslator
                     item.Tag = page;
                     this.cboPage.Items.Add(item);
                 }
+                // Global mode stays on across a reload, so it edits the new global page.
+                if (this.chkGlobal.IsChecked.Value)
+                    this.SelectedPage = SelectedDevice.GlobalPage;
             }
             else
             {

@@ -13,7 +13,7 @@ namespace MidiKeyboardTranslator.Configuration
         {
             switch (xml.Name.ToLower())
             {
-                case "NoFunction":
+                case "midi":
                     return EInterfaceType.Midi;
                 case "keyboard":
                     return EInterfaceType.Keyboard;

@@ -61,13 +61,13 @@ namespace MidiKeyboardTranslator.Generique
         /// </summary>
         public bool Match(MidiData Data)
         {
-            if (type != null && type != null && type != Data.type)
+            if (type != null && Data.type != null && type != Data.type)
                 return false;
-            if (channel != null && channel != null && channel != Data.channel)
+            if (channel != null && Data.channel != null && channel != Data.channel)
                 return false;
-            if (key != null && key != null && key != Data.key)
+            if (key != null && Data.key != null && key != Data.key)
                 return false;
-            if (data != null && data != null && data != Data.data)
+            if (data != null && Data.data != null && data != Data.data)
                 return false;
             return true;
         }

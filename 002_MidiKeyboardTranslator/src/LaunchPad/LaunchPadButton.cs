@@ -9,14 +9,14 @@ namespace MidiKeyboardTranslator.LaunchPad
 {
     public class LaunchPadButton : IOButton
     {
-        private LaunchPadButtonColor color_on = null;
+        private LaunchPadButtonColor color_on = new LaunchPadButtonColor();
         public LaunchPadButtonColor ColorOn
         {
             get { return color_on; }
             set { color_on = value; }
         }
 
-        private LaunchPadButtonColor color_off = null;
+        private LaunchPadButtonColor color_off = new LaunchPadButtonColor();
         public LaunchPadButtonColor ColorOff
         {
             get { return color_off; }
@@ -57,8 +57,8 @@ namespace MidiKeyboardTranslator.LaunchPad
         }
 
         /// <summary>
-        /// ColorOn and ColorOff are dereferenced without a check, so a button loaded without both
-        /// "on" and "off" children throws here.
+        /// A button loaded without an "on" or "off" child keeps the default colour (off), which is
+        /// saved as such.
         /// </summary>
         public override void SaveConfig(XmlNode xml_button, XmlDocument xdoc)
         {

@@ -36,7 +36,7 @@ namespace MidiKeyboardTranslator.LaunchPad
         public string getName()
         {
             // Each known red/green pair maps to a name that LoadConfig accepts. Any other pair
-            // falls through to "Red:Green".
+            // falls through to "Red;Green", which LoadConfig also reads back.
             if (red == ELaunchPadColorForce.Off && green == ELaunchPadColorForce.Off)
                 return "off";
             if (red == ELaunchPadColorForce.Full && green == ELaunchPadColorForce.Off)
@@ -65,9 +65,7 @@ namespace MidiKeyboardTranslator.LaunchPad
             if (red == ELaunchPadColorForce.Full && green == ELaunchPadColorForce.Medium)
                 return "orange";
 
-            // The colon here does not match the ';' separator that LoadConfig splits on, so this
-            // fallback name cannot be read back.
-            return red.ToString() + ":" + green.ToString();
+            return red.ToString() + ";" + green.ToString();
         }
 
         public bool LoadConfig(string val)
@@ -146,16 +144,15 @@ namespace MidiKeyboardTranslator.LaunchPad
                     string[] param = val.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     if (param.Length != 2) return false;    // Erreur
 
-                    // An unknown name throws instead of returning false. If the second part fails,
-                    // red has already been changed.
-                    object param_test = Enum.Parse(typeof(ELaunchPadColorForce), param[0], true);
-                    if (Enum.IsDefined(typeof(ELaunchPadColorForce), param_test))
-                        red = (ELaunchPadColorForce)param_test;
+                    // An unknown name returns false. If the second part fails, red has already been
+                    // changed.
+                    ELaunchPadColorForce param_test;
+                    if (Enum.TryParse(param[0], true, out param_test) && Enum.IsDefined(typeof(ELaunchPadColorForce), param_test))
+                        red = param_test;
                     else
                         return false;
-                    param_test = Enum.Parse(typeof(ELaunchPadColorForce), param[1], true);
-                    if (Enum.IsDefined(typeof(ELaunchPadColorForce), param_test))
-                        green = (ELaunchPadColorForce)param_test;
+                    if (Enum.TryParse(param[1], true, out param_test) && Enum.IsDefined(typeof(ELaunchPadColorForce), param_test))
+                        green = param_test;
                     else
                         return false;
                     break;

@@ -48,13 +48,12 @@ namespace MidiKeyboardTranslator.Midi
         }
 
         /// <summary>
-        /// Repeated calls do nothing once registered. The flag is set before opening, so a failing
-        /// open leaves it true with no device.
+        /// Repeated calls do nothing once registered. The flag is set only once the device is
+        /// open, so after a failing open the next call tries again.
         /// </summary>
         public void RegisterDevice()
         {
             if (is_registered) { return; }
-            is_registered = true;
 
             switch (type)
             {
@@ -71,6 +70,7 @@ namespace MidiKeyboardTranslator.Midi
                 default:
                     throw new ArgumentException("Type d'interface non valide");
             }
+            is_registered = true;
         }
 
         /// <summary>
