@@ -224,10 +224,10 @@ namespace MidiKeyboardTranslator
 
                 if (button.Destination.IoList.Count == 1)
                 {
-                    MidiData source = ((MidiButtonData)button.Destination.IoList[0]).ButtonPattern;
-                    SelectComboBoxTag(this.cboDestChan, source.Channel.HasValue ? source.Channel.Value.ToString() : "null");
-                    SelectComboBoxTag(this.cboDestType, source.Type.HasValue ? source.Type.Value.ToString() : "null");
-                    SelectComboBoxTag(this.cboDestKey, source.Key.HasValue ? source.Key.Value.ToString() : "null");
+                    MidiData destination = ((MidiButtonData)button.Destination.IoList[0]).ButtonPattern;
+                    SelectComboBoxTag(this.cboDestChan, destination.Channel.HasValue ? destination.Channel.Value.ToString() : "null");
+                    SelectComboBoxTag(this.cboDestType, destination.Type.HasValue ? destination.Type.Value.ToString() : "null");
+                    SelectComboBoxTag(this.cboDestKey, destination.Key.HasValue ? destination.Key.Value.ToString() : "null");
                 }
         
             }

@@ -54,8 +54,8 @@ namespace MidiKeyboardTranslator.Configuration
 		{
 			// The value line is included only when a value is given, so a null value leaves the
 			// {3} placeholder out of the text.
-			string errrorMessage = "Une erreur s'est produit lors du chargement du fichier xml: {0}" + Environment.NewLine + "Clé: {1}/{2}" + Environment.NewLine + ((value != null)?"Valeur: {3}":"");
-			string to_str = String.Format(errrorMessage, message, xml.XmlPath, name, value);
+			string errorMessage = "Une erreur s'est produit lors du chargement du fichier xml: {0}" + Environment.NewLine + "Clé: {1}/{2}" + Environment.NewLine + ((value != null)?"Valeur: {3}":"");
+			string to_str = String.Format(errorMessage, message, xml.XmlPath, name, value);
 			MessageBox.Show(to_str);
 			throw new ArgumentException(to_str);
 		}

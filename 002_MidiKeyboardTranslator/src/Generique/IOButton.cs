@@ -127,17 +127,17 @@ namespace MidiKeyboardTranslator.Generique
                                 // Enum.Parse throws on unknown names, which the catch below
                                 // reports. IsDefined also rejects numeric strings that are outside
                                 // the enum.
-                                object mode_test0 = Enum.Parse(typeof(EButtonPressMode), attrib.Value, true);
-                                if (Enum.IsDefined(typeof(EButtonPressMode), mode_test0))
-                                    mode = (EButtonPressMode)mode_test0;
+                                object parsed_mode = Enum.Parse(typeof(EButtonPressMode), attrib.Value, true);
+                                if (Enum.IsDefined(typeof(EButtonPressMode), parsed_mode))
+                                    mode = (EButtonPressMode)parsed_mode;
                                 else
                                     Config.XmlError(xml, attrib, "La valeur de l'attribut est invalide");
                                 break;
 
                             case "function":
-                                object trame_function_test0 = Enum.Parse(typeof(ESpecialFunction), attrib.Value, true);
-                                if (Enum.IsDefined(typeof(ESpecialFunction), trame_function_test0))
-                                    button_function = (ESpecialFunction)trame_function_test0;
+                                object parsed_function = Enum.Parse(typeof(ESpecialFunction), attrib.Value, true);
+                                if (Enum.IsDefined(typeof(ESpecialFunction), parsed_function))
+                                    button_function = (ESpecialFunction)parsed_function;
                                 else
                                     Config.XmlError(xml, attrib, "La valeur de l'attribut est invalide");
                                 break;

@@ -89,7 +89,7 @@ namespace MidiKeyboardTranslator.Generique
 
         public override void SaveConfig(MidiButtonData reference, XmlNode xml_io, XmlDocument xdoc)
         {
-            XmlNode xml_prio = xdoc.CreateElement("MidiButton");
+            XmlNode xml_midi_button = xdoc.CreateElement("MidiButton");
 
             #region Type_Message
             // Only fields that differ from the reference are written, so on load the reference
@@ -98,7 +98,7 @@ namespace MidiKeyboardTranslator.Generique
             {
                 XmlAttribute xml_type = xdoc.CreateAttribute("Type");
                 xml_type.Value = ButtonPattern.Type.ToString();
-                xml_prio.Attributes.Append(xml_type);
+                xml_midi_button.Attributes.Append(xml_type);
             }
             #endregion
             #region Canal_Message
@@ -107,7 +107,7 @@ namespace MidiKeyboardTranslator.Generique
                 XmlAttribute xml_channel = xdoc.CreateAttribute("Channel");
                 // Converts back to 1 to 16, the reverse of the load.
                 xml_channel.Value = (ButtonPattern.Channel + 1).ToString();
-                xml_prio.Attributes.Append(xml_channel);
+                xml_midi_button.Attributes.Append(xml_channel);
             }
             #endregion
             #region Key_Message
@@ -115,7 +115,7 @@ namespace MidiKeyboardTranslator.Generique
             {
                 XmlAttribute xml_key = xdoc.CreateAttribute("Key");
                 xml_key.Value = ButtonPattern.Key.ToString();
-                xml_prio.Attributes.Append(xml_key);
+                xml_midi_button.Attributes.Append(xml_key);
             }
             #endregion
             #region Data_Message
@@ -123,10 +123,10 @@ namespace MidiKeyboardTranslator.Generique
             {
                 XmlAttribute xml_data = xdoc.CreateAttribute("Data");
                 xml_data.Value = ButtonPattern.Data.ToString();
-                xml_prio.Attributes.Append(xml_data);
+                xml_midi_button.Attributes.Append(xml_data);
             }
             #endregion
-            xml_io.AppendChild(xml_prio);
+            xml_io.AppendChild(xml_midi_button);
         }
 
         public override bool Match(MidiData Data)

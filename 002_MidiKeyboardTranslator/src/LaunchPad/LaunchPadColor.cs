@@ -146,13 +146,13 @@ namespace MidiKeyboardTranslator.LaunchPad
 
                     // An unknown name returns false. If the second part fails, red has already been
                     // changed.
-                    ELaunchPadColorForce param_test;
-                    if (Enum.TryParse(param[0], true, out param_test) && Enum.IsDefined(typeof(ELaunchPadColorForce), param_test))
-                        red = param_test;
+                    ELaunchPadColorForce force;
+                    if (Enum.TryParse(param[0], true, out force) && Enum.IsDefined(typeof(ELaunchPadColorForce), force))
+                        red = force;
                     else
                         return false;
-                    if (Enum.TryParse(param[1], true, out param_test) && Enum.IsDefined(typeof(ELaunchPadColorForce), param_test))
-                        green = param_test;
+                    if (Enum.TryParse(param[1], true, out force) && Enum.IsDefined(typeof(ELaunchPadColorForce), force))
+                        green = force;
                     else
                         return false;
                     break;
