@@ -165,9 +165,8 @@ namespace MidiKeyboardTranslator
                 case ESpecialFunction.Page7:
                 case ESpecialFunction.Page8:
                 case ESpecialFunction.Page9:
-                    // This assumes Page0 to Page9 follow each other in the enum starting at 3, so
-                    // Page0 gives index 0.
-                    int page_num = (int)button_function - 3;
+                    // Page0 to Page9 follow each other in the enum, so Page0 gives index 0.
+                    int page_num = button_function - ESpecialFunction.Page0;
                     // Selecting the page already shown does nothing, and out-of-range numbers are
                     // ignored.
                     if (page_num != selected_page_index &&  page_num >= 0 && page_num < page_list.Count)    // Si la page change, et que la page demandée existe

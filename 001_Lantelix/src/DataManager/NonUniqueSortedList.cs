@@ -72,8 +72,7 @@ namespace Lantelix.DataManager
             {
                 // Inverts the ranks: position r receives the index whose rank is r. Keys [7, 2, 5]
                 // have ranks [2, 0, 1] and give sortedlist [1, 2, 0], the order 2, 5, 7.
-                int val = rang.IndexOf(i);
-                sortedlist.Add(val);
+                sortedlist.Add(rang.IndexOf(i));
             }
 
             issorted = true;
@@ -196,8 +195,7 @@ namespace Lantelix.DataManager
 
             // The enumerator keeps no snapshot: each step reads through the indexer, so a change
             // made during enumeration is seen, re-sorted, at the next step.
-            IEnumerator<ValueType> enumerator = new SortedListEnumerator<KeyType, ValueType>(this);
-            return enumerator;
+            return new SortedListEnumerator<KeyType, ValueType>(this);
         }
 
         IEnumerator IEnumerable.GetEnumerator()

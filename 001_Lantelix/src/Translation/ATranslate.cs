@@ -69,8 +69,7 @@ namespace Lantelix.Translation
             {
                 // CurrentCulture.Name has the form "fr-CA"; for the invariant culture it is empty,
                 // and both user cultures then become "".
-                CultureInfo current = CultureInfo.CurrentCulture;
-                gen_user_culture = current.Name;
+                gen_user_culture = CultureInfo.CurrentCulture.Name;
             }
 
             user_culture_local = gen_user_culture.ToLower();

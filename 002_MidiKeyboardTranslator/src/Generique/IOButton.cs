@@ -320,7 +320,7 @@ namespace MidiKeyboardTranslator.Generique
             if (button_function == ESpecialFunction.NoFunction)
                 foreach (IODataDevice device in source.IoList)
                     if (device is MidiButtonData)
-                        SendTranslated(((device as MidiButtonData)).ButtonPattern);
+                        SendTranslated((device as MidiButtonData).ButtonPattern);
         }
 
         /// <summary>

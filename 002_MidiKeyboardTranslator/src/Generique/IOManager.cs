@@ -56,11 +56,11 @@ namespace MidiKeyboardTranslator.Generique
 						// from the node alone.
 						if (reference != null && reference is MidiButtonData)
 						{
-							((MidiButtonData)data).LoadConfig((MidiButtonData)reference, new XmlLoader(xml, node));
+							data.LoadConfig((MidiButtonData)reference, new XmlLoader(xml, node));
 						}
 						else
 						{
-							((MidiButtonData)data).LoadConfig(new XmlLoader(xml, node));
+							data.LoadConfig(new XmlLoader(xml, node));
 						}
 						break;
 					default:

@@ -105,7 +105,7 @@ namespace MidiKeyboardTranslator.Generique
                         (byte)(channel == null ? data.Channel : channel),
                         (EMidiType)(type == null ? data.Type : type),
                         (byte)(key == null ? data.Key : key),
-                        (byte?)(val));
+                        val);
         }
 
         public override string ToString()
