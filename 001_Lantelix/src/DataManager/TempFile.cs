@@ -54,11 +54,6 @@ namespace Lantelix.DataManager
             if (this == instance)
             {
                 Clear();
-
-            if (!PrevInstance())
-            {
-                DeleteBase();
-            }
             }
         }
 
@@ -308,20 +303,10 @@ namespace Lantelix.DataManager
 
             // As in the static constructor, the shared base folder is kept while another process
             // with this name runs.
-            if (PrevInstance())
+            if (!PrevInstance())
             {
-                return;
+                DeleteBase();
             }
-
-            try
-            {
-                // getTempDir() first recreates the base folder if it is missing; the folder is
-                // then deleted with its contents, and errors are ignored.
-                DirectoryInfo di = new DirectoryInfo(getTempDir());
-                di.Delete(true);
-            }
-            catch (Exception)
-            { }
         }
 
         /// <summary>
